@@ -1,0 +1,7 @@
+namespace Valnonex.AzureAssetsDataProvider.Services.Models
+{
+    public class ApiToken
+    {
+        public string Token { get; set; }
+    }
+}
