@@ -19,7 +19,7 @@ passed=0
 failed=0
 check()
 {
-    if [[ $3 == *"window.opener.postMessage($2, '*')"* ]]
+    if [[ $3 == *"window.opener.postMessage($2, '/')"* ]]
     then
         passed=$((passed + 1))
     else
@@ -39,9 +39,12 @@ check "unreadable token" "{status:'ERROR',message:'Login credentials are invalid
 page=$(curl -s -H "Referer: http://127.0.0.1:8091/" "$url?access_token=$jwt")
 token=$(sed -n 's/^registered enterprise=t-42 name=Azure Assets Data Provider (Acme Ltd) strategy=6 token=//p' "$acs_log")
 check "registration at the Referer's ACS" "{status:'OK',token:'$token',tenantId:'t-42'}" "$page"
-check "registration refused (the service itself answers, not 201)" \
-    "{status:'ERROR',message:'Failed registering ACS Connector. Please contact an administrator.'}" \
-    "$(curl -s -H "Referer: http://127.0.0.1:8090/" "$url?access_token=$jwt")"
+failed_page="{status:'ERROR',message:'Failed registering ACS Connector. Please contact an administrator.'}"
+check "Referer naming an ACS server not in AcsUrls" "$failed_page" \
+    "$(curl -s -H "Referer: http://localhost:8091/" "$url?access_token=$jwt")"
+no_tenant="$(b64 '{"alg":"none"}').$(b64 '{"enterpriseid":"","enterprisename":"Acme Ltd"}')."
+check "registration refused (no enterprise id, the ACS answers 404, not 201)" "$failed_page" \
+    "$(curl -s -H "Referer: http://127.0.0.1:8091/" "$url?access_token=$no_tenant")"
 
 echo "$passed passed, $failed failed"
 [ $failed -eq 0 ]

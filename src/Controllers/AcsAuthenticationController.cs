@@ -58,7 +58,7 @@ namespace Valnonex.AzureAssetsDataProvider.Services.Controllers
             return new HttpResponseMessage()
             {
                 Content = new StringContent("<!DOCTYPE html><html><body>" +
-                "<script>window.opener.postMessage(" + openerMessage + ", '*'); window.close();</script>" +
+                "<script>window.opener.postMessage(" + openerMessage + ", '/'); window.close();</script>" +
                 "<p>This window should close automatically. If not you can close it manually...</p>" +
                 "</body></html>", Encoding.UTF8, "text/html")
             };

@@ -2,6 +2,8 @@ using Valnonex.AzureAssetsDataProvider.Services.Contracts;
 using Valnonex.AzureAssetsDataProvider.Services.Models;
 using Newtonsoft.Json;
 using System;
+using System.Configuration;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
@@ -17,6 +19,10 @@ namespace Valnonex.AzureAssetsDataProvider.Services.Repositories
         public async Task<ApiToken> RegisterConnector(AccessToken accessToken)
         {
             var baseAddress = HttpContext.Current?.Request.UrlReferrer?.GetLeftPart(UriPartial.Authority) ?? FALLBACK_ACS_URL;
+            if (!ACS_URLS.Contains(baseAddress, StringComparer.OrdinalIgnoreCase))
+            {
+                throw new Exception("ACS server is not listed in the AcsUrls setting: " + baseAddress);
+            }
             var acsUrl = baseAddress + "/api/enterprises/" + accessToken.TenantId + "/connectors";
 
 
@@ -44,5 +50,6 @@ namespace Valnonex.AzureAssetsDataProvider.Services.Repositories
 
         }
         private static readonly string FALLBACK_ACS_URL = "https://accounts.acs.example";
+        private static readonly string[] ACS_URLS = (ConfigurationManager.AppSettings["AcsUrls"] ?? FALLBACK_ACS_URL).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
     }
 }
