@@ -24,25 +24,25 @@ namespace Valnonex.AzureAssetsDataProvider.Services.Controllers
             if (string.IsNullOrWhiteSpace(rawAccessToken))
             {
                 _Log.Error("Access token is not set.");
-                return HtmlReponse("{status:'ERROR',message:'Login credentials are not set. Please contact an administrator.'}");
+                return HtmlResponse("{status:'ERROR',message:'Login credentials are not set. Please contact an administrator.'}");
             }
 
             var accessToken = AccessToken.TryRead(rawAccessToken);
             if (accessToken == null)
             {
                 _Log.Error("Access token is invalid.");
-                return HtmlReponse("{status:'ERROR',message:'Login credentials are invalid. Please contact an administrator.'}");
+                return HtmlResponse("{status:'ERROR',message:'Login credentials are invalid. Please contact an administrator.'}");
             }
 
             try
             {
                 var apiToken = await _ConnectorRepository.RegisterConnector(accessToken);
-                return HtmlReponse("{status:'OK',token:'" + HttpUtility.JavaScriptStringEncode(apiToken.Token) + "',tenantId:'" + HttpUtility.JavaScriptStringEncode(accessToken.TenantId) + "'}");
+                return HtmlResponse("{status:'OK',token:'" + HttpUtility.JavaScriptStringEncode(apiToken.Token) + "',tenantId:'" + HttpUtility.JavaScriptStringEncode(accessToken.TenantId) + "'}");
             }
             catch (Exception exception)
             {
                 _Log.Error("Failed registering ACS Connector: " + exception.Message);
-                return HtmlReponse("{status:'ERROR',message:'Failed registering ACS Connector. Please contact an administrator.'}");
+                return HtmlResponse("{status:'ERROR',message:'Failed registering ACS Connector. Please contact an administrator.'}");
             }
         }
 
@@ -50,10 +50,10 @@ namespace Valnonex.AzureAssetsDataProvider.Services.Controllers
         [Route("access")]
         public async Task<HttpResponseMessage> OnError([FromUri(Name = "error")]string error)
         {
-            return HtmlReponse("{status:'ERROR',message:'An error occured while trying to access ACS: " + HttpUtility.JavaScriptStringEncode(error) + "'}");
+            return HtmlResponse("{status:'ERROR',message:'An error occured while trying to access ACS: " + HttpUtility.JavaScriptStringEncode(error) + "'}");
         }
 
-        private HttpResponseMessage HtmlReponse(string openerMessage)
+        private HttpResponseMessage HtmlResponse(string openerMessage)
         {
             return new HttpResponseMessage()
             {
