@@ -31,8 +31,7 @@ namespace Valnonex.AzureAssetsDataProvider.Services.Repositories
                 httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                 httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken.RawToken);
 
-                var strategy = 6;
-                var body = JsonConvert.SerializeObject(new { strategy, name = "Azure Assets Data Provider" + " (" + accessToken.TenantName + ")" });
+                var body = JsonConvert.SerializeObject(new { strategy = 6, name = "Azure Assets Data Provider (" + accessToken.TenantName + ")" });
                 var response = await httpClient.PostAsync(acsUrl, new StringContent(body, Encoding.UTF8, "application/json"));
                 var responseContent = await response.Content.ReadAsStringAsync();
                 if (response.StatusCode != HttpStatusCode.Created)
@@ -44,8 +43,7 @@ namespace Valnonex.AzureAssetsDataProvider.Services.Repositories
                 {
                     throw new Exception("Empty response content delivered.");
                 }
-                var apiToken = JsonConvert.DeserializeObject<ApiToken>(responseContent);
-                return apiToken;
+                return JsonConvert.DeserializeObject<ApiToken>(responseContent);
             }
 
         }
